@@ -1,0 +1,36 @@
+using UPImage.Common;
+
+namespace UPImage.FileFormat
+{
+    public class UPLexicon
+    {
+        public UPKEYWORD lexicon_source;
+        public UPKEYWORD lexicon_id;
+        public UPKEYWORD lexicon_contact;
+        public UPKEYWORD lexicon_info;
+        public UPKEYWORD	lexicon;
+        public UPKEYWORD lexicon_freq;
+
+        public UPLexicon() { }
+
+        public void SetLexicon(UPKEYWORD kw)
+        {
+            switch (kw.keyName)
+            {
+                case ".LEXICON_SOURCE":
+                    break;
+                case ".LEXICON_ID":
+                    break;
+                case ".LEXICON_CONTACT":
+                    break;
+                case ".LEXICON_INFO":
+                    break;
+                case ".LEXICON":
+                    break;
+                case ".LEXICON_FREQ":
+                    break;
+            }
+
+        }
+    }
+}

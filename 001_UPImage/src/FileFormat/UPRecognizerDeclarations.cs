@@ -1,0 +1,7 @@
+namespace UPImage.FileFormat
+{
+    public class UPRecognizerDeclarations
+    {
+        public  UPRecognizerDeclarations() { }
+    }
+}

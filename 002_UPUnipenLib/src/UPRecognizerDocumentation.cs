@@ -1,0 +1,11 @@
+namespace UPUnipenLib
+{
+    /// <summary>
+    /// Placeholder for recognizer documentation keywords; it holds no state and nothing reads it.
+    /// </summary>
+    public class UPRecognizerDocumentation
+    {
+        public UPRecognizerDocumentation()
+        {}
+    }
+}

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Drawing;
 using System.IO;
 using UPDatabase.FileFormat;
+using UPUnipenLib;
+using UPUnipen = UPUnipenLib.FileFormat.UPUnipen;
 
 /// 
 /// Put the UPFolders in a list to form A folder-tree.
@@ -759,9 +761,7 @@ namespace UPDatabase.Data
                             UPFolder newNode;
 
                             FileInfo[] fileinfos = subDirectory.GetFiles();
-                            // The new node is given parent, not child, so its path is built from
-                            // the parent's path and its files are looked up there.
-                            newNode = new UPFolder(subDirectory.Name, parent);
+                            newNode = new UPFolder(subDirectory.Name, child);
                             newNode.Files = new List<UPFile>(fileinfos.Count());
 
                             //通過讀取子檔名稱，創造結點檔名列表加入，
@@ -783,7 +783,7 @@ namespace UPDatabase.Data
                                 });
                             // Added before its own scan and whether or not it holds files, unlike
                             // the first branch, which keeps only non-empty folders.
-                            parent.KidFolders.Add(newNode);
+                            child.KidFolders.Add(newNode);
                             //in this level recursively
                             GetSubDirs(newNode);
                         }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System;
-using UPDatabase.Common;
+using UPUnipenLib.Common;
+using UPUnipenLib.FileFormat;
 
 namespace UPDatabase.FileFormat
 {/// 

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using UPDatabase;
-using UPDatabase.Common;
+using UPUnipenLib.Common;
+using UPUnipenLib.FileFormat;
 using System.IO;
 using System.Windows.Forms;
 namespace UPDatabase.FileFormat
@@ -201,6 +202,13 @@ namespace UPDatabase.FileFormat
 
                         }
                     }
+                    // The last section has no next keyword to apply it, so it is applied here,
+                    // once: the field is cleared so the next file's first keyword does not repeat it.
+                    if (keyword != null && keyword.keyName != "")
+                    {
+                        SetParameterFromKeyword(keyword);
+                        keyword = null;
+                    }
 
 
                     // Include files are read in rounds. Each round takes a copy of the list and
@@ -266,6 +274,11 @@ namespace UPDatabase.FileFormat
                                         }
                                     }
                                 }
+                                if (keyword != null && keyword.keyName != "")
+                                {
+                                    SetParameterFromKeyword(keyword);
+                                    keyword = null;
+                                }
 
                             }
                             else
@@ -278,8 +291,6 @@ namespace UPDatabase.FileFormat
                 }
 
 
-                // The last open section is never applied, because sections are only applied when
-                // the next keyword starts one.
                 return true;
             }
             catch (Exception e)

@@ -1,6 +1,7 @@
 using System;
 using UPDatabase;
-using UPDatabase.Common;
+using UPUnipenLib.Common;
+using UPUnipenLib.FileFormat;
 
 namespace UPDatabase.FileFormat
 {

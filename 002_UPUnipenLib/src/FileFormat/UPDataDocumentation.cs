@@ -1,4 +1,4 @@
-namespace UPImage.FileFormat
+namespace UPUnipenLib.FileFormat
 {
     public class UPDataDocumentation:UPMandatoryDeclarations
     {

@@ -1,7 +1,7 @@
 using System;
-using UPImage.Common;
+using UPUnipenLib.Common;
 
-namespace UPImage.FileFormat
+namespace UPUnipenLib.FileFormat
 {
     public class UPMandatoryDeclarations
     {
@@ -59,7 +59,7 @@ namespace UPImage.FileFormat
                     {
                         str = each_line;
 
-                        if (UpCommonLib.SubStringSearch(str, ".HIERARCHY"))
+                        if (UpCommonLib.SubStringSearch(null, str, ".HIERARCHY"))
                         {
                             strHierachy = str.Substring(str.IndexOf(" ")).Trim();
 
@@ -70,7 +70,7 @@ namespace UPImage.FileFormat
                         }
                         if (!string.IsNullOrWhiteSpace(strHierachy))
                         {
-                            UpCommonLib.GetWordsFromString(strHierachy, out hierachy.hieachies);
+                            UpCommonLib.GetWordsFromString(null, strHierachy, out hierachy.hieachies);
                         }
                     }
                 
@@ -91,7 +91,7 @@ namespace UPImage.FileFormat
                 {
                     st = each_line;
 
-                    if (UpCommonLib.SubStringSearch(st, ".COORD"))
+                    if (UpCommonLib.SubStringSearch(null, st, ".COORD"))
                     {
                         strCoord = st.Substring(st.IndexOf(" ")).Trim();
                     }
@@ -101,7 +101,7 @@ namespace UPImage.FileFormat
                     }
                     if (!string.IsNullOrWhiteSpace(strCoord))
                     {
-                        UpCommonLib.GetWordsFromString(strCoord, out coord.Coords);
+                        UpCommonLib.GetWordsFromString(null, strCoord, out coord.Coords);
                     }
                 }
             }

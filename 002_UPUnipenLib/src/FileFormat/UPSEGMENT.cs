@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace UPImage.FileFormat
+namespace UPUnipenLib.FileFormat
 {
     public class UPSEGMENT
     {

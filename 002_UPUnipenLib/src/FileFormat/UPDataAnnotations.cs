@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using UPImage.Common;
+using UPUnipenLib.Common;
 
-namespace UPImage.FileFormat
+namespace UPUnipenLib.FileFormat
 {
     public  class UPDataAnnotations:UPDataDocumentation 
     {
@@ -218,7 +218,7 @@ namespace UPImage.FileFormat
                     foreach (var each_line in kw.content_list)
                     {
                         strSegment = "";
-                        if (UpCommonLib.SubStringSearch(each_line, ".SEGMENT"))
+                        if (UpCommonLib.SubStringSearch(null, each_line, ".SEGMENT"))
                         {
                             strSegment = each_line.Substring(each_line.IndexOf(" "));
                         }
@@ -237,7 +237,7 @@ namespace UPImage.FileFormat
                         segment = new UPSEGMENT();
                         segment.Label = st.Substring(st.IndexOf("\"")).Trim();
                         st = st.Substring(0,st.IndexOf("\"")-1).Trim();
-                        UpCommonLib.GetWordsFromString(st, out words_list);
+                        UpCommonLib.GetWordsFromString(null, st, out words_list);
                         segment.Hierachy = words_list[0].Trim();
                         
                         segment.Delineation = words_list[1].Trim();
@@ -247,7 +247,7 @@ namespace UPImage.FileFormat
                             delstr = segment.Delineation;
                             delstr = UpCommonLib.ReplaceSubString(delstr, ",", " ");
                             delarray = new List<string>();
-                            UpCommonLib.GetWordsFromString(delstr, out delarray);
+                            UpCommonLib.GetWordsFromString(null, delstr, out delarray);
                             if (delarray.Count > 0)
                             {
                                 foreach (var s in delarray)

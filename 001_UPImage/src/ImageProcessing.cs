@@ -156,9 +156,9 @@ namespace UPImage
 
             Marshal.Copy(originaldata.Scan0, originalBuffer, 0, originalBufferSize);
 
-            // The weights are applied to bytes 1..3 and are scaled by byte 0 divided by 255. For a
-            // pixel with bytes (255, 100, 100, 100) this gives 100; when byte 0 is 0 the result is
-            // 0.
+            // Memory order is B, G, R, A: the weights are applied to R, G and B and scaled by A
+            // divided by 255. For a pixel with bytes (100, 100, 100, 255) this gives 100; when A is
+            // 0 the result is 0.
             if (4 == originalPixelSize)
             {
                 for (i = 0; i < height; i++)
@@ -166,7 +166,7 @@ namespace UPImage
                     j = k = 0;
                     for (; k < width; j += 4, k++)
                     {
-                        newBuffer[i * newStride + k] = (byte)(originalBuffer[i * originalStride + j] / 255.0f * (0.299f * originalBuffer[i * originalStride + j + 1] + 0.587f * originalBuffer[i * originalStride + j + 2] + 0.114f * originalBuffer[i * originalStride + j + 3]));
+                        newBuffer[i * newStride + k] = (byte)(originalBuffer[i * originalStride + j + 3] / 255.0f * (0.299f * originalBuffer[i * originalStride + j + 2] + 0.587f * originalBuffer[i * originalStride + j + 1] + 0.114f * originalBuffer[i * originalStride + j]));
                     }
                 }
             }
@@ -177,9 +177,9 @@ namespace UPImage
                     j = k = 0;
                     for (; k < width; j += 3, k++)
                     {
-                        // Memory order is B, G, R, so 0.299 multiplies the blue byte here. Pure
-                        // red (B=0, G=0, R=255) gives 0.114 * 255, which truncates to 29.
-                        newBuffer[i * newStride + k] = (byte)(0.299f * originalBuffer[i * originalStride + j] + 0.587f * originalBuffer[i * originalStride + j + 1] + 0.114f * originalBuffer[i * originalStride + j + 2]);
+                        // Memory order is B, G, R: pure red (B=0, G=0, R=255) gives 0.299 * 255,
+                        // which truncates to 76.
+                        newBuffer[i * newStride + k] = (byte)(0.299f * originalBuffer[i * originalStride + j + 2] + 0.587f * originalBuffer[i * originalStride + j + 1] + 0.114f * originalBuffer[i * originalStride + j]);
                     }
                 }
             }

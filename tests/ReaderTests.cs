@@ -136,8 +136,10 @@ public class ReaderTests
         Assert.False(Read(NewDataSet(reader), path));
     }
 
-    [Fact]
-    public void DatabaseReaderAppliesTheLastBlockOfEveryFile()
+    [Theory]
+    [InlineData("UPUnipenLib")]
+    [InlineData("UPDatabase")]
+    public void AppliesTheLastBlockOfEveryFileOnce(string reader)
     {
         string dir = TestData.NewDir();
         string xy = TestData.Write(dir, "xy.dat",
@@ -146,17 +148,27 @@ public class ReaderTests
         TestData.Write(dir, "head.inc", ".COORD X Y", ".HIERARCHY CHARACTER", ".X_POINTS_PER_INCH 300");
         string inc = TestData.Write(dir, "inc.dat",
             ".INCLUDE head.inc", ".SEGMENT CHARACTER 0 OK \"w\"", ".PEN_DOWN", "10 10", "20 30");
-        var withoutInclude = new UPDatabase.FileFormat.UPDataSet();
-        var withInclude = new UPDatabase.FileFormat.UPDataSet();
+        string segmentsLast = TestData.Write(dir, "ab.dat",
+            ".INCLUDE head.inc", ".PEN_DOWN", "10 10", "20 30", ".PEN_UP",
+            ".SEGMENT CHARACTER 0 OK \"a\"", ".SEGMENT CHARACTER 1 OK \"b\"");
+        dynamic withoutInclude = NewDataSet(reader);
+        dynamic withInclude = NewDataSet(reader);
+        dynamic withSegmentsLast = NewDataSet(reader);
 
         Assert.True(Read(withoutInclude, xy));
         Assert.True(Read(withInclude, inc));
+        Assert.True(Read(withSegmentsLast, segmentsLast));
 
-        var samples = withoutInclude.Datalayouts[0].UpUnipens;
+        var samples = (System.Collections.Generic.List<UPUnipen>)withoutInclude.Datalayouts[0].UpUnipens;
         Assert.Equal(new[] { "\"x\"", "\"y\"" }, samples.Select(u => u.Label));
         Assert.Equal(new[] { 1, 1 }, samples.Select(u => u.PenTrajectories.Count));
-        Assert.Equal(300, withInclude.Unitsystem.DpiX);
-        Assert.Equal(1, withInclude.m_hierachy.nrOfHierachies);
-        Assert.Single(Assert.Single(withInclude.Datalayouts[0].UpUnipens).PenTrajectories);
+        Assert.Equal(300.0, (double)withInclude.Unitsystem.DpiX);
+        Assert.Equal(1, (int)withInclude.m_hierachy.nrOfHierachies);
+        var w = Assert.Single((System.Collections.Generic.List<UPUnipen>)withInclude.Datalayouts[0].UpUnipens);
+        Assert.Single(w.PenTrajectories);
+        var segments = (System.Collections.Generic.List<UPSEGMENT>)withSegmentsLast.m_Segments;
+        Assert.Equal(new[] { "\"a\"", "\"b\"" }, segments.Select(s => s.Label));
+        Assert.Equal(300.0, (double)withSegmentsLast.Unitsystem.DpiX);
+        Assert.Equal(2, (int)withSegmentsLast.m_coord.NrOfCoords);
     }
 }

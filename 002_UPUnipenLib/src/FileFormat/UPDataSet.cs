@@ -162,10 +162,12 @@ namespace UPUnipenLib.FileFormat
                         }
                     }
                 }
-                // The last block has no following head to trigger it, so it is applied here.
+                // The last block has no following head to trigger it, so it is applied here,
+                // once: the field is cleared so the first include's first head does not repeat it.
                 if (keyword != null && keyword.keyName != "")
                 {
                     SetParameterFromKeyword(keyword);
+                    keyword = null;
                     flag = true;
                 }
 
@@ -227,6 +229,7 @@ namespace UPUnipenLib.FileFormat
                                 if (keyword != null && keyword.keyName != "")
                                 {
                                     SetParameterFromKeyword(keyword);
+                                    keyword = null;
                                 }
                             }
                         }

@@ -147,7 +147,7 @@ public class ReaderTests
             ".PEN_DOWN", "10 10", "20 30", ".PEN_DOWN", "15 15", "25 35", ".PEN_DOWN", "30 30", "40 50");
         TestData.Write(dir, "head.inc", ".COORD X Y", ".HIERARCHY CHARACTER", ".X_POINTS_PER_INCH 300");
         string inc = TestData.Write(dir, "inc.dat",
-            ".INCLUDE head.inc", ".SEGMENT CHARACTER 0 OK \"w\"", ".PEN_DOWN", "10 10", "20 30");
+            ".INCLUDE head.inc", ".SEGMENT CHARACTER 0-1 OK \"w\"", ".PEN_DOWN", "10 10", "20 30");
         string segmentsLast = TestData.Write(dir, "ab.dat",
             ".INCLUDE head.inc", ".PEN_DOWN", "10 10", "20 30", ".PEN_UP",
             ".SEGMENT CHARACTER 0 OK \"a\"", ".SEGMENT CHARACTER 1 OK \"b\"");

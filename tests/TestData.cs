@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>Temporary UNIPEN files for the tests, and a closer for the library's message boxes.</summary>
 static class TestData
 {

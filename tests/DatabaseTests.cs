@@ -36,6 +36,7 @@ public class DatabaseTests
         string dir = TestData.NewDir();
         TestData.Write(dir, "single.dat", ".COORD X Y", ".HIERARCHY CHARACTER", ".SEGMENT CHARACTER 0 OK \"z\"", ".PEN_DOWN", "10 10", "20 30");
         TestData.Write(dir, "set1/a.dat", Sample);
+        TestData.Write(dir, "set1/inner/a.dat", Sample);
         TestData.Write(dir, "set2/a.dat", Sample);
         TestData.Write(dir, "set2/empty/readme.txt", "Plain text. Nothing to draw.");
         TestData.Write(dir, "notes/readme.txt", "Plain text. Nothing to draw.");
@@ -46,12 +47,10 @@ public class DatabaseTests
         Assert.Equal("single.dat", Assert.Single(root.Files).SafeFileName);
         Assert.Equal(new[] { "set1", "set2" }, root.KidFolders.Select(f => f.SafeName).OrderBy(n => n));
         Assert.All(root.KidFolders, f => Assert.Equal("a.dat", Assert.Single(f.Files).SafeFileName));
-        UPFolder set2 = root.KidFolders.Single(f => f.SafeName == "set2");
-        Assert.Empty(root.KidFolders.Single(f => f.SafeName == "set1").KidFolders);
-        UPFolder empty = Assert.Single(set2.KidFolders);
-        Assert.True(Directory.Exists(empty.FullName));
-        Assert.Equal(Path.Combine(dir, "set2", "empty"), new DirectoryInfo(empty.FullName).FullName);
-        Assert.Empty(empty.Files);
+        Assert.Empty(root.KidFolders.Single(f => f.SafeName == "set2").KidFolders);
+        UPFolder inner = Assert.Single(root.KidFolders.Single(f => f.SafeName == "set1").KidFolders);
+        Assert.Equal(Path.Combine(dir, "set1", "inner"), new DirectoryInfo(inner.FullName).FullName);
+        Assert.Equal("a.dat", Assert.Single(inner.Files).SafeFileName);
     }
 
     [Fact]

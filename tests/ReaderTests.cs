@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 using UPUnipenLib.FileFormat;
 
@@ -21,8 +23,8 @@ public class ReaderTests
     public void ReadsHeaderSegmentsAndStrokesIntoSamples()
     {
         string path = TestData.Write(TestData.NewDir(), "hi.dat",
-            ".COORD X Y T", ".HIERARCHY PAGE WORD CHARACTER", ".X_POINTS_PER_INCH 1000", ".X_DIM 4000",
-            ".SEGMENT CHARACTER 0 OK \"h\"", ".SEGMENT CHARACTER 1-2 OK \"i\"",
+            ".COORD X Y", "T", ".HIERARCHY", "PAGE WORD", "CHARACTER", ".X_POINTS_PER_INCH 1000", ".X_DIM 4000",
+            ".SEGMENT CHARACTER 0 \"h\"", ".SEGMENT CHARACTER 1-2 OK \"i\"",
             ".PEN_DOWN", "10 40 0", "10 10 1", "25 25 2", "25 10 3",
             ".PEN_DOWN", "40 10 4", "40 25 5",
             ".COMMENT the dot of the i",
@@ -36,6 +38,7 @@ public class ReaderTests
         Assert.Equal(-1, ds.m_coord.has_z);
         Assert.Equal(new[] { "PAGE", "WORD", "CHARACTER" }, ds.m_hierachy.hieachies);
         Assert.Equal(3, ds.m_hierachy.nrOfHierachies);
+        Assert.Equal("", ds.m_Segments[0].QualityLevel);
         UPSEGMENT i = ds.m_Segments[1];
         Assert.Equal("CHARACTER", i.Hierachy);
         Assert.Equal("\"i\"", i.Label);
@@ -81,20 +84,31 @@ public class ReaderTests
     public void ReadsUnitsLayoutsAndStartBoxes(string reader)
     {
         string path = TestData.Write(TestData.NewDir(), "box.dat",
-            ".X_POINTS_PER_INCH 1000", ".Y_POINTS_PER_INCH 500", ".POINTS_PER_SECOND 100",
+            ".X_POINTS_PER_INCH 1000", ".Y_POINTS_PER_INCH 500", ".POINTS_PER_SECOND 100.5",
             ".X_DIM 4000", ".Y_DIM 3000", ".H_LINE 0 46 92", ".V_LINE 0 120",
             ".SEGMENT CHARACTER 0 OK \"a\"", ".SEGMENT CHARACTER 1 OK \"b\"", ".SEGMENT CHARACTER 2 OK \"c\"",
             ".PEN_DOWN", "1 1", "2 2",
-            ".START_BOX",
+            ".START_BOX ",
             ".PEN_DOWN", "3 3", "4 4",
             ".PEN_DOWN", "5 5", "6 6");
         dynamic ds = NewDataSet(reader);
-
-        Assert.True(Read(ds, path));
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            // A comma decimal separator in the current culture does not change how the file's
+            // dot decimals are read.
+            Assert.True(Read(ds, path));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+            CultureInfo.DefaultThreadCurrentCulture = null;
+        }
 
         Assert.Equal(1000.0, (double)ds.Unitsystem.DpiX);
         Assert.Equal(500.0, (double)ds.Unitsystem.DpiY);
-        Assert.Equal(100.0, (double)ds.Unitsystem.DpSecond);
+        Assert.Equal(100.5, (double)ds.Unitsystem.DpSecond);
         Assert.Equal(1, (int)ds.Datalayouts.Count);
         dynamic layout = ds.Datalayouts[0];
         Assert.Equal(4000, (int)layout.X_Dim);
@@ -134,6 +148,27 @@ public class ReaderTests
             ".INCLUDE nothere.inc", ".SEGMENT CHARACTER 0 OK \"a\"", ".PEN_DOWN", "1 1", "2 2");
 
         Assert.False(Read(NewDataSet(reader), path));
+    }
+
+    [Theory]
+    [InlineData("UPUnipenLib")]
+    [InlineData("UPDatabase")]
+    public async Task IncludesComeFromTheInitialDirectoryAndAreReadOnce(string reader)
+    {
+        string dir = TestData.NewDir();
+        TestData.Write(dir, "MyData/data/x.dat", ".INCLUDE head.inc", ".SEGMENT CHARACTER 0 OK \"x\"", ".PEN_DOWN", "1 1", "2 2");
+        TestData.Write(dir, "MyData/include/head.inc", ".COORD X Y", ".HIERARCHY CHARACTER", ".INCLUDE units.inc");
+        TestData.Write(dir, "MyData/include/units.inc", ".X_POINTS_PER_INCH 300", ".INCLUDE head.inc", ".INCLUDE units.inc");
+        dynamic ds = NewDataSet(reader);
+        ds.InitialDirectory = "MyData";
+
+        // The path is joined with backslashes, as the reader matches "<initial directory>\data".
+        Task<bool> read = Task.Run(() => (bool)Read(ds, dir + "\\MyData\\data\\x.dat"));
+
+        Assert.Same(read, await Task.WhenAny(read, Task.Delay(20000)));
+        Assert.True(await read);
+        Assert.Equal(300.0, (double)ds.Unitsystem.DpiX);
+        Assert.Equal(new[] { "CHARACTER" }, (System.Collections.Generic.List<string>)ds.m_hierachy.hieachies);
     }
 
     [Theory]

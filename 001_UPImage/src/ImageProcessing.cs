@@ -21,12 +21,13 @@ namespace UPImage
         /// <returns>the result of converting</returns>
         public static byte[] ConvertGrayscaleBitmaptoBytes(Bitmap original)
         {
-            // The clone is replaced when the input is not 8bpp indexed, so the format check below
-            // looks at the original, not the clone.
+            // The clone is disposed and replaced when the input is not 8bpp indexed, so the format
+            // check below looks at the original, not the clone.
             Bitmap origianl8bppBmp = (Bitmap)original.Clone();
 
             if (original.PixelFormat != PixelFormat.Format8bppIndexed)
             { //if not 8bpp indexed image, do conversion
+                origianl8bppBmp.Dispose();
                 origianl8bppBmp = ImageProcessing.ColorToIndexedGrayscale(original);
             }
 
@@ -53,6 +54,7 @@ namespace UPImage
                     srcBytes[i * origianl8bppBmp.Width + k] = tempSrcBytes[i * srcBmpDataSrc.Stride + k];
                 }
             }
+            origianl8bppBmp.Dispose();
 
             return srcBytes;
         }
@@ -65,7 +67,6 @@ namespace UPImage
         public static Bitmap ColorToGrayscale(Bitmap original)
         {
             Bitmap newBitmap = new Bitmap(original.Width, original.Height);
-            Graphics g = Graphics.FromImage(newBitmap);
             // Rows are the R, G and B inputs and columns the outputs, so every output channel gets
             // 0.3R + 0.59G + 0.11B and alpha passes through unchanged. The result is still a 32bpp
             // image, not an indexed one.
@@ -77,10 +78,12 @@ namespace UPImage
                 new float[]{0, 0, 0, 1, 0},
                 new float[]{0, 0, 0, 0, 1}
             });
-            ImageAttributes attributes = new ImageAttributes();
-            attributes.SetColorMatrix(colorMatrix);
-            g.DrawImage(original, new Rectangle(0, 0, original.Width, original.Height), 0, 0, original.Width, original.Height, GraphicsUnit.Pixel, attributes);
-            g.Dispose();
+            using (Graphics g = Graphics.FromImage(newBitmap))
+            using (ImageAttributes attributes = new ImageAttributes())
+            {
+                attributes.SetColorMatrix(colorMatrix);
+                g.DrawImage(original, new Rectangle(0, 0, original.Width, original.Height), 0, 0, original.Width, original.Height, GraphicsUnit.Pixel, attributes);
+            }
             return newBitmap;
         }
         /// <summary>
@@ -116,6 +119,7 @@ namespace UPImage
             // levels.
             if (originaPF == PixelFormat.Format8bppIndexed)
             {
+                newBitmap.Dispose();
                 newBitmap = (Bitmap)original.Clone();
                 newBitmap.Palette = colorPalette;
                 return newBitmap;
@@ -305,7 +309,7 @@ namespace UPImage
         scan1:
             for (i = bitmap.Height - 1; i > 0; i--)
             {
-                for (int j = bitmap.Width - 1; j > 0; j--)
+                for (int j = bitmap.Width - 1; j >= 0; j--)
                 {
                     if (srcBuffer[i * srcData.Stride + j] != colorIndex)
                     {
@@ -319,7 +323,7 @@ namespace UPImage
         scan2:
             for (i = bitmap.Width - 1; i > 0; i--)
             {
-                for (int j = bitmap.Height - 1; j > 0; j--)
+                for (int j = bitmap.Height - 1; j >= 0; j--)
                 {
                     if (srcBuffer[j * srcData.Stride + i] != colorIndex)
                     {
@@ -580,6 +584,11 @@ namespace UPImage
                     }
                 }
             }
+            // The grayscale copy made here is disposed, but a caller's bitmap is left alive.
+            if (!object.ReferenceEquals(bmp, original))
+            {
+                bmp.Dispose();
+            }
             // If no content pixel is found, the result stays (0,0,0,0); GetPatternBoundaries uses
             // a zero width or height as its signal to stop.
             return rectPattern;
@@ -648,6 +657,7 @@ namespace UPImage
                 Bitmap orgBmp = (Bitmap)original.Clone();
                 if (original.PixelFormat != PixelFormat.Format8bppIndexed)
                 {   //if not 8bpp indexed image, do conversion
+                    orgBmp.Dispose();
                     orgBmp = ImageProcessing.ColorToIndexedGrayscale(original);
                 }
 
@@ -728,10 +738,11 @@ namespace UPImage
                     }
                 }
 
-                // The result is a new gray bitmap. The clone or conversion made above is not
-                // returned.
-                orgBmp = ByteDataToBitmap(buffer, new Size(orgBmp.Width, orgBmp.Height));
-                return orgBmp;
+                // The result is a new gray bitmap. The clone or conversion made above is disposed,
+                // not returned.
+                Bitmap markedBmp = ByteDataToBitmap(buffer, new Size(orgBmp.Width, orgBmp.Height));
+                orgBmp.Dispose();
+                return markedBmp;
             }
             else
                 return null;
@@ -833,6 +844,8 @@ namespace UPImage
             // the image at x 2.
             gImage.DrawImage(originalImage, (int)(Math.Floor((double)padWidth / 2)), (int)(Math.Floor((double)padHeight / 2)));
             gImage.Dispose();
+            padbrush.Dispose();
+            originalImage.Dispose();
             return bmpPaded;
         }
 

@@ -169,6 +169,9 @@ namespace UPImage
             // originalRect is drawn as given, so orginal should be the image whose coordinates it
             // uses.
             g.DrawRectangle(pen, originalRect);
+            pen.Dispose();
+            brush.Dispose();
+            g.Dispose();
             return dstBmp;
         }
 
@@ -201,12 +204,15 @@ namespace UPImage
                     SolidBrush brush = new SolidBrush(colorList[i]);
                     Pen pen = new Pen(brush, 1);
                     // Child rectangles are relative to this pattern, so they are shifted by
-                    // OriginalRectangle. orginal must therefore be the enclosing image; with null,
-                    // this pattern's own image is used, and the boxes are offset within it.
-                    int absX = OriginalRectangle.X + parentRect.X;
-                    int absY = OriginalRectangle.Y + parentRect.Y;
+                    // OriginalRectangle when orginal is the enclosing image; with null, this
+                    // pattern's own image is used, and the boxes are drawn where they were found.
+                    int absX = (orginal == null ? 0 : OriginalRectangle.X) + parentRect.X;
+                    int absY = (orginal == null ? 0 : OriginalRectangle.Y) + parentRect.Y;
                     Rectangle rect = new Rectangle(absX, absY, parentRect.Width, parentRect.Height);
                     g.DrawRectangle(pen, rect);
+                    pen.Dispose();
+                    brush.Dispose();
+                    g.Dispose();
                     i = i + 1;
                     // Colours cycle when there are more rectangles than palette entries.
                     if (i >= colorList.Count)

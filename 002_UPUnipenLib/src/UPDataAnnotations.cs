@@ -104,11 +104,11 @@ namespace UPUnipenLib
                         // The -1 also drops the space before the quote.
                         tmpLine = tmpLine.Substring(0, tmpLine.IndexOf("\"") - 1).Trim();
                         UpCommonLib.GetWordsFromString(null,tmpLine, out strline);
-                        // Fewer than three words before the label throws here, and the segment is
-                        // dropped.
+                        // Fewer than two words before the label throws here, and the segment is
+                        // dropped; the quality level is optional and is left empty when omitted.
                         newsment.Hierachy = strline[0].Trim();
                         newsment.Delineation = strline[1].Trim();
-                        newsment.QualityLevel = strline[2].Trim();
+                        newsment.QualityLevel = strline.Count > 2 ? strline[2].Trim() : "";
                         try
                         {
                             if (newsment.Delineation != "")
@@ -175,9 +175,9 @@ namespace UPUnipenLib
                                 }
                                 else
                                 { 
-                                    // A single stroke index, such as "7", gives a segment inside
-                                    // one stroke.
-                                    newsment.ComponentID = Convert.ToInt32(newsment.Delineation);
+                                    // A single stroke index, such as "7" or "7:3", gives a segment
+                                    // inside one stroke.
+                                    newsment.ComponentID = Convert.ToInt32(newsment.Delineation.Split(':')[0]);
                                     newsment.Offset = 0;
                                 }
                             }

@@ -148,6 +148,7 @@ namespace UPUnipenLib
                     {
                         SetParameterFromKeyword(keyword);
                     }
+                    keyword = null;
                 }
             }
             catch (Exception ex)
@@ -156,20 +157,20 @@ namespace UPUnipenLib
             }
 
             // Include names were collected while reading the main file. Includes are read after
-            // it, so their keywords apply later and can overwrite values from the main file.
+            // it, so their keywords apply later and can overwrite values from the main file. An
+            // include may name more includes; they are appended to the list and read in turn.
             if (upIncludeFiles.Count > 0)
             {
-                foreach (string s in upIncludeFiles)
+                for (int i = 0; i < upIncludeFiles.Count; i++)
                 {
-                    string incf = s.Replace("/", "\\");
+                    string incf = upIncludeFiles[i].Replace("/", "\\");
                     string initDir = "";
                     if (initialDirectory == "")
                     {
                         // With no InitialDirectory set, the base is the part of the path before
-                        // "\UnipenData\data"; if that text is missing, IndexOf returns -1 and
-                        // Substring throws outside any try.
-                        initDir = filename.Substring(0, filename.IndexOf("\\UnipenData\\data"));
-                        initDir = string.Format("{0}\\{1}", initDir, "UnipenData");
+                        // "\UnipenData\data"; a file outside that folder uses its own folder.
+                        int dataIndex = filename.IndexOf("\\UnipenData\\data");
+                        initDir = dataIndex < 0 ? Path.GetDirectoryName(filename) : string.Format("{0}\\{1}", filename.Substring(0, dataIndex), "UnipenData");
                     }
                     else
                     {
@@ -228,15 +229,15 @@ namespace UPUnipenLib
 
 
                             }
-                            // The keyword field is shared with the main file, so when the block
-                            // that ended the main file was .INCLUDE, it is seen again at the first
-                            // include's start and its names are added to the list again.
+                            // The keyword field is shared between files, so it is cleared after the
+                            // flush and no block is applied again at the next file's start.
                             if (keyword != null)
                             {
                                 if (keyword.keyName != "")
                                 {
                                     SetParameterFromKeyword(keyword);
                                 }
+                                keyword = null;
                             }
                         }
 
@@ -323,7 +324,11 @@ namespace UPUnipenLib
                     {
                         val = s.Trim();
                     }
-                    upIncludeFiles.Add(val);
+                    // A name already listed is read once, so includes that name each other end.
+                    if (!upIncludeFiles.Contains(val))
+                    {
+                        upIncludeFiles.Add(val);
+                    }
                 }
             }
         }

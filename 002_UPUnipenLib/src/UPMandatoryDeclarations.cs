@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UPUnipenLib.Common;
 
 /*
@@ -73,13 +74,14 @@ namespace UPUnipenLib
 
 
         /// <summary>
-        /// Each non-empty line replaces the hierarchy list instead of adding to it, so only the
-        /// last line's words are kept, and the count follows that list.
+        /// The words of every non-empty line are added to a new hierarchy list, so a list may run
+        /// over several lines, and the count follows that list.
         /// </summary>
         private void SetHierachies(UPKEYWORD kw)
         {
             if (kw.keyName == ".HIERARCHY")
             {
+                hierachy.hieachies = new List<string>();
                 foreach (string s in kw.content_list)
                 {
                     string tmpValue = "";
@@ -87,7 +89,7 @@ namespace UPUnipenLib
                     {
                          // Removes the keyword from the line; for example ".HIERARCHY PAGE TEXT
                          // WORD" leaves "PAGE TEXT WORD".
-                         tmpValue = s.Substring(s.IndexOf(" ")).Trim();
+                         tmpValue = s.Substring(s.IndexOf(".HIERARCHY") + ".HIERARCHY".Length).Trim();
                     }
                     else
                     {
@@ -95,7 +97,8 @@ namespace UPUnipenLib
                     }
                     if (!string.IsNullOrWhiteSpace(tmpValue))
                     {
-                        UpCommonLib.GetWordsFromString(null,tmpValue, out hierachy.hieachies);
+                        UpCommonLib.GetWordsFromString(null,tmpValue, out List<string> words);
+                        hierachy.hieachies.AddRange(words);
                     }
                 }
                 hierachy.nrOfHierachies = hierachy.hieachies.Count;
@@ -105,18 +108,19 @@ namespace UPUnipenLib
 
         /// <summary>
         /// Splits the .COORD line into coordinate names and sets a flag to 1 for each optional
-        /// channel that is present. As with hierarchy, the last non-empty line wins.
+        /// channel that is present. As with hierarchy, the names of every line are joined.
         /// </summary>
         private void SetCoord(UPKEYWORD kw)
         {
         	if (kw.keyName == ".COORD")
             {
+                coord.Coords = new List<string>();
                 foreach (string s in kw.content_list)
                  {
                      string tmpValue = "";
                      if (UpCommonLib.SubStringSearch(null, s, ".COORD"))
                      {
-                          tmpValue = s.Substring(s.IndexOf(" ")).Trim();
+                          tmpValue = s.Substring(s.IndexOf(".COORD") + ".COORD".Length).Trim();
                      }
                      else
                      {
@@ -124,7 +128,8 @@ namespace UPUnipenLib
                      }
                      if (!string.IsNullOrWhiteSpace(tmpValue))
                      {
-                         UpCommonLib.GetWordsFromString(null, tmpValue, out coord.Coords);
+                         UpCommonLib.GetWordsFromString(null, tmpValue, out List<string> names);
+                         coord.Coords.AddRange(names);
                      }
                  }
             }

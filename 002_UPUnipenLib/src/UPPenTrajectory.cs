@@ -112,9 +112,9 @@ namespace UPUnipenLib
                                     ps.X = Convert.ToInt32(st[0]);
                                     ps.Y = Convert.ToInt32(st[1]);
                                     points.Add(ps);
-                                    // An empty box is only (0,0) on both corners, so a box that
-                                    // really sits at the origin gets reset to the next point.
-                                    if (bottom.IsEmpty && top.IsEmpty)
+                                    // An empty box at the stroke's first point counts as no box
+                                    // yet; later points extend it, even when it sits at (0,0).
+                                    if (bottom.IsEmpty && top.IsEmpty && points.Count == 1)
                                     {
                                         top = ps;
                                         bottom = ps;
@@ -199,7 +199,7 @@ namespace UPUnipenLib
                                         ps.X = Convert.ToInt32(st[0]);
                                         ps.Y = Convert.ToInt32(st[1]);
                                         points.Add(ps);
-                                        if (bottom.IsEmpty && top.IsEmpty)
+                                        if (bottom.IsEmpty && top.IsEmpty && points.Count == 1)
                                         {
                                             top = ps;
                                             bottom = ps;

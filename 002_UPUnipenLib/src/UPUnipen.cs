@@ -102,9 +102,8 @@ namespace UPUnipenLib
 
         /// <summary>
         /// Adds one stroke, cut to the segment's point range at its first and last stroke. The
-        /// first stroke starts at the point after ":" in the start; the last stroke starts at the
-        /// point after ":" in the end, which is only correct when start and end are the same
-        /// stroke. When Offset is 0, the end point index sets the cut-off too.
+        /// first stroke starts at the point after ":" in the start; the last stroke ends at the
+        /// point after ":" in the end. When Offset is 0, the end point index sets the cut-off too.
         /// </summary>
         public void AddPenTrajectory(UPKEYWORD kw, int compID)
         {
@@ -147,7 +146,7 @@ namespace UPUnipenLib
                         tmpst = tmpst.Substring(tmpst.IndexOf("-") + 1);
                         if (UpCommonLib.SubStringSearch(null, tmpst, ":"))
                         {
-                            bp = Convert.ToInt32(tmpst.Substring(tmpst.IndexOf(":") + 1).Trim());
+                            ep = Convert.ToInt32(tmpst.Substring(tmpst.IndexOf(":") + 1).Trim());
                         }
                     }
                 }

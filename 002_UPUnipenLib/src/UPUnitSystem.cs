@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UPUnipenLib.Common;
 
 namespace UPUnipenLib
@@ -86,7 +87,7 @@ namespace UPUnipenLib
                            // Example: ".X_POINTS_PER_INCH 1000" gives "1000", which becomes
                            // 1000.0.
                            value = tmp.Substring(tmp.IndexOf(" ")).Trim();
-                           dpiX = Convert.ToDouble(value);
+                           dpiX = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                            break;
                        }
                    }
@@ -98,7 +99,7 @@ namespace UPUnipenLib
                        if (UpCommonLib.SubStringSearch(null, tmp, ".Y_POINTS_PER_INCH"))
                        {
                            value = tmp.Substring(tmp.IndexOf(" ")).Trim();
-                           dpiY = Convert.ToDouble(value);
+                           dpiY = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                            break;
                        }
                    }
@@ -110,7 +111,7 @@ namespace UPUnipenLib
                        if (UpCommonLib.SubStringSearch(null, tmp, ".Z_POINTS_PER_INCH"))
                        {
                            value = tmp.Substring(tmp.IndexOf(" ")).Trim();
-                           dpiZ = Convert.ToDouble(value);
+                           dpiZ = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                            break;
                        }
                    }
@@ -122,7 +123,7 @@ namespace UPUnipenLib
                        if (UpCommonLib.SubStringSearch(null, tmp, ".X_POINTS_PER_MM"))
                        {
                            value = tmp.Substring(tmp.IndexOf(" ")).Trim();
-                           dpMX = Convert.ToDouble(value);
+                           dpMX = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                            break;
                        }
                    }
@@ -134,7 +135,7 @@ namespace UPUnipenLib
                        if (UpCommonLib.SubStringSearch(null, tmp, ".Y_POINTS_PER_MM"))
                        {
                            value = tmp.Substring(tmp.IndexOf(" ")).Trim();
-                           dpMY = Convert.ToDouble(value);
+                           dpMY = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                            break;
                        }
                    }
@@ -146,7 +147,7 @@ namespace UPUnipenLib
                        if (UpCommonLib.SubStringSearch(null, tmp, ".Z_POINTS_PER_MM"))
                        {
                            value = tmp.Substring(tmp.IndexOf(" ")).Trim();
-                           dpMZ = Convert.ToDouble(value);
+                           dpMZ = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                            break;
                        }
                    }
@@ -158,7 +159,7 @@ namespace UPUnipenLib
                        if (UpCommonLib.SubStringSearch(null, tmp, ".POINTS_PER_GRAM"))
                        {
                            value = tmp.Substring(tmp.IndexOf(" ")).Trim();
-                           dpGram = Convert.ToDouble(value);
+                           dpGram = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                            break;
                        }
                    }
@@ -170,7 +171,7 @@ namespace UPUnipenLib
                        if (UpCommonLib.SubStringSearch(null, tmp, ".POINTS_PER_SECOND"))
                        {
                            value = tmp.Substring(tmp.IndexOf(" ")).Trim();
-                           dpSecond = Convert.ToDouble(value);
+                           dpSecond = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                            break;
                        }
                    }

@@ -172,6 +172,8 @@ namespace UPUnipenLib
                 {
                     if (ppt.Keyname == ".PEN_DOWN")
                     {
+                        p.Dispose();
+                        sb.Dispose();
                         sb = new SolidBrush(colorList[ci]);
                         p = new Pen(sb, this.penwidth);
 
@@ -215,6 +217,8 @@ namespace UPUnipenLib
                     }
                     else if(this.uppen == true)
                     {
+                        p.Dispose();
+                        sb.Dispose();
                         sb = new SolidBrush(colorList[ci]);
                         p = new Pen(sb, this.penwidth);
 
@@ -244,6 +248,9 @@ namespace UPUnipenLib
                         }
                     }
                 }
+                p.Dispose();
+                sb.Dispose();
+                g.Dispose();
 
                 return image;
             }
@@ -314,12 +321,16 @@ namespace UPUnipenLib
                         b2 = DrawBitmap(1/rh, penWidth);
                         g.DrawImage(b2, new Point((b.Width - b2.Width) / 2, 0));
                     }
+                    b2.Dispose();
 
                     if (isGrayScale == true)
                     {
-                        // The result is the 8 bpp bitmap from the AForge filter, not the 24 bpp
-                        // one drawn above.
-                        b = Grayscale(b);
+                        // The result is the 8 bpp bitmap from the AForge filter; the 24 bpp one
+                        // drawn above is disposed with its Graphics.
+                        Bitmap drawn = b;
+                        b = Grayscale(drawn);
+                        g.Dispose();
+                        drawn.Dispose();
                     }
                 }
             }
@@ -327,6 +338,8 @@ namespace UPUnipenLib
             {
                 return null;
             }
+            g.Dispose();
+            sbg.Dispose();
 
             return b;
         }
@@ -364,6 +377,8 @@ namespace UPUnipenLib
 
                     foreach (Point p0 in ppt.Points)
                     {
+                        p.Dispose();
+                        brush.Dispose();
                         brush = new SolidBrush(this.colorList[i]);
                         p = new Pen(brush, penWidth);
 
@@ -384,6 +399,9 @@ namespace UPUnipenLib
                     }
                 }
             }
+            p.Dispose();
+            brush.Dispose();
+            g.Dispose();
 
             return b;
         }
@@ -395,6 +413,7 @@ namespace UPUnipenLib
             
             if (original.PixelFormat != PixelFormat.Format8bppIndexed)
             {
+                source.Dispose();
                 source = Grayscale(original);
             }
 
@@ -417,6 +436,7 @@ namespace UPUnipenLib
                     btData[(c * source.Height) + r] = btc[(r * bmData.Stride) + c];
                 }
             }
+            source.Dispose();
 
             return btData;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UPImage.Common;
 
 namespace UPImage.FileFormat
@@ -81,7 +82,7 @@ namespace UPImage.FileFormat
                         if (UpCommonLib.SubStringSearch(st, ".X_POINTS_PER_INCH"))
                         {
                             strDpi = st.Substring(st.IndexOf(" ")).Trim();
-                            this.dpiX = Convert.ToDouble(strDpi);
+                            this.dpiX = Convert.ToDouble(strDpi, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -93,7 +94,7 @@ namespace UPImage.FileFormat
                         if (UpCommonLib.SubStringSearch(st, ".Y_POINTS_PER_INCH"))
                         {
                             strDpi = st.Substring(st.IndexOf(" ")).Trim();
-                            this.dpiY = Convert.ToDouble(strDpi);
+                            this.dpiY = Convert.ToDouble(strDpi, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -105,7 +106,7 @@ namespace UPImage.FileFormat
                         if (UpCommonLib.SubStringSearch(st, ".Z_POINTS_PER_INCH"))
                         {
                             strDpi = st.Substring(st.IndexOf(" ")).Trim();
-                            this.dpiZ = Convert.ToDouble(strDpi);
+                            this.dpiZ = Convert.ToDouble(strDpi, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -117,7 +118,7 @@ namespace UPImage.FileFormat
                         if (UpCommonLib.SubStringSearch(st, ".X_POINTS_PER_MM"))
                         {
                             strDpi = st.Substring(st.IndexOf(" ")).Trim();
-                            this.dpMX = Convert.ToDouble(strDpi);
+                            this.dpMX = Convert.ToDouble(strDpi, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -129,7 +130,7 @@ namespace UPImage.FileFormat
                         if (UpCommonLib.SubStringSearch(st, ".Y_POINTS_PER_MM"))
                         {
                             strDpi = st.Substring(st.IndexOf(" ")).Trim();
-                            this.dpMY = Convert.ToDouble(strDpi);
+                            this.dpMY = Convert.ToDouble(strDpi, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -141,7 +142,7 @@ namespace UPImage.FileFormat
                         if (UpCommonLib.SubStringSearch(st, ".Z_POINTS_PER_MM"))
                         {
                             strDpi = st.Substring(st.IndexOf(" ")).Trim();
-                            this.dpMZ = Convert.ToDouble(strDpi);
+                            this.dpMZ = Convert.ToDouble(strDpi, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -153,7 +154,7 @@ namespace UPImage.FileFormat
                         if (UpCommonLib.SubStringSearch(st, ".POINTS_PER_GRAM"))
                         {
                             strDpi = st.Substring(st.IndexOf(" ")).Trim();
-                            this.dpGram = Convert.ToDouble(strDpi);
+                            this.dpGram = Convert.ToDouble(strDpi, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -165,7 +166,7 @@ namespace UPImage.FileFormat
                         if (UpCommonLib.SubStringSearch(st, ".POINTS_PER_SECOND"))
                         {
                             strDpi = st.Substring(st.IndexOf(" ")).Trim();
-                            this.dpSecond = Convert.ToDouble(strDpi);
+                            this.dpSecond = Convert.ToDouble(strDpi, CultureInfo.InvariantCulture);
                             break;
                         }
                     }

@@ -505,13 +505,10 @@ namespace UPUnipenLib.Data
                         }
                     }
                 }
-
-
-
-                // This loop fills in direct children that still have no subfolders. It runs even
-                // right after the block above has added them, so those children's subfolders are
-                // scanned once more and added again without the emptiness check.
-                foreach (UPFolderNode node in parent.Nodes)
+                // This loop fills in direct children that still have no subfolders, for a node that
+                // already had children. It does not run right after the block above, whose
+                // recursion has already scanned those children's subfolders.
+                else foreach (UPFolderNode node in parent.Nodes)
                 {
                     if (node.Nodes.Count == 0)
                     {
@@ -646,7 +643,9 @@ namespace UPUnipenLib.Data
                     }
                 }
 
-                foreach (UPFolderNode node in parent.Nodes)
+                // Only for a node that already had children: the block above has scanned the
+                // subfolders of those it adds.
+                else foreach (UPFolderNode node in parent.Nodes)
                 {
                     if (node.Nodes.Count == 0)
                     {

@@ -241,7 +241,8 @@ namespace UPUnipenLib.FileFormat
                         segment.Hierachy = words_list[0].Trim();
                         
                         segment.Delineation = words_list[1].Trim();
-                        segment.QualityLevel = words_list[2].Trim();
+                        // The quality level is optional and is left empty when the line omits it.
+                        segment.QualityLevel = words_list.Count > 2 ? words_list[2].Trim() : "";
                         try
                         {
                             delstr = segment.Delineation;

@@ -126,8 +126,9 @@ namespace UPUnipenLib.FileFormat
                         // content for the current keyword.
                         if (UpCommonLib.SubStringSearch(null, str, "."))
                         {
-                            // Tabs become spaces so the head can be cut at the first space.
-                            str = UpCommonLib.ReplaceSubString(str, "\t", " ");
+                            // Tabs become spaces and the line is trimmed, so the head can be cut at
+                            // the first space.
+                            str = UpCommonLib.ReplaceSubString(str, "\t", " ").Trim();
                             var head = "";
                             if (str.Trim().IndexOf(" ") > 0)
                             {
@@ -172,7 +173,9 @@ namespace UPUnipenLib.FileFormat
                 }
 
                 // Include files may add more include files, so the list is snapshotted and cleared
-                // each round until no new names appear.
+                // each round until no new names appear. A file already read is skipped, so files
+                // that include each other, or themselves, are read once.
+                HashSet<string> readFiles = new HashSet<string> { new FileInfo(filename).FullName };
                 while (upIncludeFiles.Count > 0)
                 {
                     string[] temp = new string[upIncludeFiles.Count];
@@ -180,6 +183,10 @@ namespace UPUnipenLib.FileFormat
                     upIncludeFiles.Clear();
                     foreach (string str2 in temp)
                     {
+                        if (!readFiles.Add(new FileInfo(str2).FullName))
+                        {
+                            continue;
+                        }
                         // Include paths are resolved against the file being read, so this must be
                         // set before its lines are parsed.
                         currentopenfile = str2;
@@ -191,13 +198,13 @@ namespace UPUnipenLib.FileFormat
                             {
                                 while ((str = sr.ReadLine()) != null)
                                 {
-                                    str = UpCommonLib.ReplaceSubString(str, "\t", " ");
+                                    str = UpCommonLib.ReplaceSubString(str, "\t", " ").Trim();
                                     if (UpCommonLib.SubStringSearch(null, str, "."))
                                     {
 
                                         var head = "";
-                                        // Unlike the main file, the head is cut without trimming,
-                                        // so a line starting with a space yields an empty head.
+                                        // As in the main file, the line is trimmed before the head
+                                        // is cut at its first space.
                                         if (str.IndexOf(" ") > 0)
                                         {
                                             head = str.Substring(0, str.IndexOf(" "));
@@ -350,10 +357,10 @@ namespace UPUnipenLib.FileFormat
                     {
                         String temp = string.Format("{0}\\{1}", initialDirectory, "data");
                         // Files under "<initial>\data" take includes from the sibling
-                        // "UnipenData\include" folder.
+                        // "<initial>\include" folder.
                         if (currentopenfile.Contains(temp))
                         {
-                            t = string.Format("{0}\\{1}", currentopenfile.Substring(0, currentopenfile.IndexOf(temp)), "UnipenData\\include");
+                            t = string.Format("{0}\\{1}\\{2}", currentopenfile.Substring(0, currentopenfile.IndexOf(temp)), initialDirectory, "include");
                             fname_path = fname_path.Replace("/", "\\");
                             string addfilename = string.Format("{0}\\{1}", t, fname_path);
                             addfilename = addfilename.Replace(@"\\", @"\");

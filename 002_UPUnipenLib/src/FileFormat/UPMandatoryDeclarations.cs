@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UPUnipenLib.Common;
 
 namespace UPUnipenLib.FileFormat
@@ -54,14 +55,15 @@ namespace UPUnipenLib.FileFormat
             string strHierachy;
             if (kw.keyName == ".HIERARCHY")
             {
-               
+                    // The words of every line are joined, so a list may run over several lines.
+                    hierachy.hieachies = new List<string>();
                     foreach (var each_line in kw.content_list)
                     {
                         str = each_line;
 
                         if (UpCommonLib.SubStringSearch(null, str, ".HIERARCHY"))
                         {
-                            strHierachy = str.Substring(str.IndexOf(" ")).Trim();
+                            strHierachy = str.Substring(str.IndexOf(".HIERARCHY") + ".HIERARCHY".Length).Trim();
 
                         }
                         else
@@ -70,7 +72,8 @@ namespace UPUnipenLib.FileFormat
                         }
                         if (!string.IsNullOrWhiteSpace(strHierachy))
                         {
-                            UpCommonLib.GetWordsFromString(null, strHierachy, out hierachy.hieachies);
+                            UpCommonLib.GetWordsFromString(null, strHierachy, out List<string> words);
+                            hierachy.hieachies.AddRange(words);
                         }
                     }
                 
@@ -86,14 +89,15 @@ namespace UPUnipenLib.FileFormat
 
             if (kw.keyName == ".COORD")
             {
-
+                // The names of every line are joined, as for .HIERARCHY.
+                coord.Coords = new List<string>();
                 foreach (var each_line in kw.content_list)
                 {
                     st = each_line;
 
                     if (UpCommonLib.SubStringSearch(null, st, ".COORD"))
                     {
-                        strCoord = st.Substring(st.IndexOf(" ")).Trim();
+                        strCoord = st.Substring(st.IndexOf(".COORD") + ".COORD".Length).Trim();
                     }
                     else
                     {
@@ -101,7 +105,8 @@ namespace UPUnipenLib.FileFormat
                     }
                     if (!string.IsNullOrWhiteSpace(strCoord))
                     {
-                        UpCommonLib.GetWordsFromString(null, strCoord, out coord.Coords);
+                        UpCommonLib.GetWordsFromString(null, strCoord, out List<string> names);
+                        coord.Coords.AddRange(names);
                     }
                 }
             }

@@ -168,10 +168,9 @@ namespace UPUnipenLib.FileFormat
                                         points.Add(point);
                                     }
 
-                                    // A point at (0,0) with an empty box counts as no box yet, so
-                                    // a box whose corners are both the origin is replaced by the
-                                    // next point.
-                                    if (bottom.IsEmpty == true && top.IsEmpty == true)
+                                    // An empty box at the stroke's first point counts as no box
+                                    // yet; later points extend it, even when it sits at (0,0).
+                                    if (bottom.IsEmpty == true && top.IsEmpty == true && points.Count == 1)
                                     {
                                         top = point;
                                         bottom = point;
@@ -263,7 +262,7 @@ namespace UPUnipenLib.FileFormat
                                             points.Add(point);
                                         }
 
-                                        if (bottom.IsEmpty == true && top.IsEmpty == true)
+                                        if (bottom.IsEmpty == true && top.IsEmpty == true && points.Count == 1)
                                         {
                                             top = point;
                                             bottom = point;

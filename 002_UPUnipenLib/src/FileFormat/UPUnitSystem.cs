@@ -1,5 +1,6 @@
 #region Using
 using System;
+using System.Globalization;
 
 using UPUnipenLib.Common;
 #endregion
@@ -113,7 +114,7 @@ namespace UPUnipenLib.FileFormat
                             val = val.Trim();
 
                             //assignment value
-                            dpiX = Convert.ToDouble(val);
+                            dpiX = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -131,7 +132,7 @@ namespace UPUnipenLib.FileFormat
                             val = val.Trim();
 
                             //assignment value
-                            dpiY = Convert.ToDouble(val);
+                            dpiY = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -148,7 +149,7 @@ namespace UPUnipenLib.FileFormat
                             val = val.Trim();
 
                             //assignment value
-                            dpiZ = Convert.ToDouble(val);
+                            dpiZ = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -165,7 +166,7 @@ namespace UPUnipenLib.FileFormat
                             val = val.Trim();
 
                             //assignment value
-                            dpMX = Convert.ToDouble(val);
+                            dpMX = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -182,7 +183,7 @@ namespace UPUnipenLib.FileFormat
                             val = val.Trim();
 
                             //assignment value
-                            dpMY = Convert.ToDouble(val);
+                            dpMY = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -199,7 +200,7 @@ namespace UPUnipenLib.FileFormat
                             val = val.Trim();
 
                             //assignment value
-                            dpMZ = Convert.ToDouble(val);
+                            dpMZ = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -216,7 +217,7 @@ namespace UPUnipenLib.FileFormat
                             val = val.Trim();
 
                             //assignment value
-                            dpGram = Convert.ToDouble(val);
+                            dpGram = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -233,7 +234,7 @@ namespace UPUnipenLib.FileFormat
                             val = val.Trim();
 
                             //assignment value
-                            dpSecond = Convert.ToDouble(val);
+                            dpSecond = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }

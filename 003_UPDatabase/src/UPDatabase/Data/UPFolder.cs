@@ -603,10 +603,9 @@ namespace UPDatabase.Data
                         {
                             subDirectory = subDirHardDrive;
                             FileInfo[] fileinfos = subDirectory.GetFiles();
-                            // The new node gets parent rather than child as its parent, so its
-                            // FullName is built from the parent's path, not from the folder it was
-                            // read from.
-                            childNode = new UPFolder(subDirectory.Name, parent);
+                            // The new node gets child as its parent, so its FullName is the folder
+                            // it was read from.
+                            childNode = new UPFolder(subDirectory.Name, child);
                             childNode.Files = new List<UPFile>(subDirectory.GetFiles().Count());
 
                             for (int i = 0; i < fileinfos.Length; i++)
@@ -746,7 +745,9 @@ namespace UPDatabase.Data
                 }
 
                 //對於已經有資料之父空間，再沿用原KidFolders過程：
-                foreach (UPFolder child in parent.KidFolders)
+                // (only for a parent that already had children: the block above has scanned the
+                // subfolders of those it adds, so they are not scanned and attached again)
+                else foreach (UPFolder child in parent.KidFolders)
                 {
                     //只有已完成解析之子目錄沒有任何子目錄下的，才進入
                     if (child.KidFolders.Count == 0)

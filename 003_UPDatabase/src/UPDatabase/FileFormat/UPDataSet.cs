@@ -156,10 +156,11 @@ namespace UPDatabase.FileFormat
                             if (UpCommonLib.SubStringSearch(null, line, (".")))
                             {
                                 string str;
-                                line = UpCommonLib.ReplaceSubString(line, "\t", " ");
+                                line = UpCommonLib.ReplaceSubString(line, "\t", " ").Trim();
                                 str = "";
-                                // Tabs are turned into spaces first, so a tab-separated keyword is
-                                // split the same way as a space-separated one.
+                                // Tabs are turned into spaces and the line is trimmed first, so a
+                                // tab-separated or indented keyword is split the same way as a
+                                // space-separated one.
                                 if (line.Trim().IndexOf(" ") > 0)
                                 {
                                     str = line.Substring(0, line.IndexOf(" "));
@@ -213,7 +214,9 @@ namespace UPDatabase.FileFormat
 
                     // Include files are read in rounds. Each round takes a copy of the list and
                     // clears it, because reading those files can add more includes; the loop ends
-                    // when a round adds none.
+                    // when a round adds none. A file already read is skipped, so files that include
+                    // each other, or themselves, are read once.
+                    HashSet<string> readFiles = new HashSet<string> { new FileInfo(filename).FullName };
                     while (upIncludeFiles.Count > 0)
                     {
                         string[] tmpFilenames = new string[upIncludeFiles.Count];
@@ -222,6 +225,10 @@ namespace UPDatabase.FileFormat
 
                         foreach (string tmpst in tmpFilenames)
                         {
+                            if (!readFiles.Add(new FileInfo(tmpst).FullName))
+                            {
+                                continue;
+                            }
                             // currentopenfile must be set before the file is read, because include
                             // paths found in this file are resolved relative to it.
                             currentopenfile = tmpst;
@@ -232,15 +239,15 @@ namespace UPDatabase.FileFormat
                                 {
                                     while ((line = reader.ReadLine()) != null)
                                     {
-                                        line = UpCommonLib.ReplaceSubString(line, "\t", " ");
+                                        line = UpCommonLib.ReplaceSubString(line, "\t", " ").Trim();
                                         if (UpCommonLib.SubStringSearch(null, line, (".")))
                                         {
                                             string str;
 
                                             str = "";
-                                            // Unlike the main file, the space is looked for
-                                            // without trimming first, so an indented keyword line
-                                            // is taken whole and does not match any name.
+                                            // As in the main file, the line is trimmed before the
+                                            // space is looked for, so an indented keyword line
+                                            // matches its name.
                                             if (line.IndexOf(" ") > 0)
                                             {
                                                 str = line.Substring(0, line.IndexOf(" "));
@@ -404,7 +411,7 @@ namespace UPDatabase.FileFormat
                         string search = $@"{initialDirectory}\{"data"}";
                         if (currentopenfile.Contains(search))
                         {
-                            currdir = $@"{currentopenfile.Substring(0, currentopenfile.IndexOf(search))}\{@"UnipenData\include"}";
+                            currdir = $@"{currentopenfile.Substring(0, currentopenfile.IndexOf(search))}\{initialDirectory}\{"include"}";
                             str = str.Replace("/", "\\");
                             string tmpStr = $@"{currdir}\{str}";
                             tmpStr = tmpStr.Replace(@"\\", @"\");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UPDatabase;
 using UPUnipenLib.Common;
 using UPUnipenLib.FileFormat;
@@ -123,7 +124,7 @@ namespace UPDatabase.FileFormat
                         if (UpCommonLib.SubStringSearch(null, content, ".X_POINTS_PER_INCH"))
                         {
                             val = content.Substring(content.IndexOf(" ")).Trim();
-                            dpiX = Convert.ToDouble(val);
+                            dpiX = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -135,7 +136,7 @@ namespace UPDatabase.FileFormat
                         if (UpCommonLib.SubStringSearch(null, content, ".Y_POINTS_PER_INCH"))
                         {
                             val = content.Substring(content.IndexOf(" ")).Trim();
-                            dpiY = Convert.ToDouble(val);
+                            dpiY = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -147,7 +148,7 @@ namespace UPDatabase.FileFormat
                         if (UpCommonLib.SubStringSearch(null, content, ".Z_POINTS_PER_INCH"))
                         {
                             val = content.Substring(content.IndexOf(" ")).Trim();
-                            dpiZ = Convert.ToDouble(val);
+                            dpiZ = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -160,7 +161,7 @@ namespace UPDatabase.FileFormat
                         if (UpCommonLib.SubStringSearch(null, content, ".X_POINTS_PER_MM"))
                         {
                             val = content.Substring(content.IndexOf(" ")).Trim();
-                            dpMX = Convert.ToDouble(val);
+                            dpMX = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -172,7 +173,7 @@ namespace UPDatabase.FileFormat
                         if (UpCommonLib.SubStringSearch(null, content, ".Y_POINTS_PER_MM"))
                         {
                             val = content.Substring(content.IndexOf(" ")).Trim();
-                            dpMY = Convert.ToDouble(val);
+                            dpMY = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -184,7 +185,7 @@ namespace UPDatabase.FileFormat
                         if (UpCommonLib.SubStringSearch(null, content, ".Z_POINTS_PER_MM"))
                         {
                             val = content.Substring(content.IndexOf(" ")).Trim();
-                            dpMZ = Convert.ToDouble(val);
+                            dpMZ = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -197,7 +198,7 @@ namespace UPDatabase.FileFormat
                         if (UpCommonLib.SubStringSearch(null, content, ".POINTS_PER_GRAM"))
                         {
                             val = content.Substring(content.IndexOf(" ")).Trim();
-                            dpGram = Convert.ToDouble(val);
+                            dpGram = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }
@@ -209,7 +210,7 @@ namespace UPDatabase.FileFormat
                         if (UpCommonLib.SubStringSearch(null, content, ".POINTS_PER_SECOND"))
                         {
                             val = content.Substring(content.IndexOf(" ")).Trim();
-                            dpSecond = Convert.ToDouble(val);
+                            dpSecond = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                             break;
                         }
                     }

@@ -49,8 +49,8 @@ namespace UPUnipenLib.FileFormat
         /// Starts at -1 so the first pen block gets component ID 0.
         /// </summary>
         private int CompID = -1;
-        System.Threading.Tasks.ParallelOptions ac;
-        public System.Threading.Tasks.ParallelOptions ParallelOption { get => ac; private set => ac = value; }
+        System.Threading.Tasks.ParallelOptions parallelOption;
+        public System.Threading.Tasks.ParallelOptions ParallelOption { get => parallelOption; private set => parallelOption = value; }
 
         public string Filename
         {
@@ -296,31 +296,15 @@ namespace UPUnipenLib.FileFormat
                 // Every other keyword goes to each handler in turn; each presumably ignores names
                 // it does not know.
                 default:
+                    SetMandatoryDeclarations(kw);
+                    SetDataDocument(kw);
+                    SetDataAnnotations(kw);
+                    alphabet.SetAlphabet(kw);
+                    lexicon.SetLexicon(kw);
+                    unitsystem.SetUPUnitSystem(kw);
+                    if (curr_datalayout != null)
                     {
-                        {
-                            SetMandatoryDeclarations(kw);
-                        }
-                        {
-                            SetDataDocument(kw);
-                        }
-                        {
-                            SetDataAnnotations(kw);
-                        }
-                        {
-                            alphabet.SetAlphabet(kw);
-                        }
-                        {
-                            lexicon.SetLexicon(kw);
-                        }
-                        {
-                            unitsystem.SetUPUnitSystem(kw);
-                        }
-                        {
-                            if (curr_datalayout != null)
-                            {
-                                curr_datalayout.SetDataLayoutParameter(kw);
-                            }
-                        }
+                        curr_datalayout.SetDataLayoutParameter(kw);
                     }
                     break;
             }
@@ -346,7 +330,7 @@ namespace UPUnipenLib.FileFormat
                     }
                     FileInfo fi = new FileInfo(currentopenfile);
                     DirectoryInfo di = fi.Directory;
-                    string t = "";
+                    string currdir = "";
                     // An empty initial directory defaults to "UnipenData" and stays set for later
                     // calls.
                     if (initialDirectory == "")
@@ -355,20 +339,20 @@ namespace UPUnipenLib.FileFormat
                     }
                     try
                     {
-                        String temp = string.Format("{0}\\{1}", initialDirectory, "data");
+                        String search = string.Format("{0}\\{1}", initialDirectory, "data");
                         // Files under "<initial>\data" take includes from the sibling
                         // "<initial>\include" folder.
-                        if (currentopenfile.Contains(temp))
+                        if (currentopenfile.Contains(search))
                         {
-                            t = string.Format("{0}\\{1}\\{2}", currentopenfile.Substring(0, currentopenfile.IndexOf(temp)), initialDirectory, "include");
+                            currdir = string.Format("{0}\\{1}\\{2}", currentopenfile.Substring(0, currentopenfile.IndexOf(search)), initialDirectory, "include");
                             fname_path = fname_path.Replace("/", "\\");
-                            string addfilename = string.Format("{0}\\{1}", t, fname_path);
+                            string addfilename = string.Format("{0}\\{1}", currdir, fname_path);
                             addfilename = addfilename.Replace(@"\\", @"\");
                             upIncludeFiles.Add(addfilename);
                         }
                         else
                         {
-                            t = di.FullName;
+                            currdir = di.FullName;
                             if (fname_path.Contains("../"))
                             {
                                 // Each "../" climbs one directory; for example "../../x" from
@@ -377,11 +361,11 @@ namespace UPUnipenLib.FileFormat
                                 while (fname_path.Contains("../"))
                                 {
                                     di = di.Parent;
-                                    t = di.FullName;
+                                    currdir = di.FullName;
                                     fname_path = fname_path.Remove(fname_path.IndexOf("../"), 3);
                                 }
                                 fname_path = fname_path.Replace("/", "\\");
-                                string addfilename = string.Format("{0}\\{1}", t, fname_path);
+                                string addfilename = string.Format("{0}\\{1}", currdir, fname_path);
                                 addfilename = addfilename.Replace(@"\\", @"\");
                                 upIncludeFiles.Add(addfilename);
                             }
@@ -391,18 +375,18 @@ namespace UPUnipenLib.FileFormat
                                 {
                                     fname_path = fname_path.Remove(0, 1);
                                 }
-                                string t2 = "";
+                                string sepStr = "";
                                 if (fname_path.Contains("/"))
                                 {
-                                    t2 = fname_path.Substring(0, fname_path.IndexOf("/"));
+                                    sepStr = fname_path.Substring(0, fname_path.IndexOf("/"));
                                 }
-                                if (t2 != "")
+                                if (sepStr != "")
                                 {
-                                    if (t.Contains(t2))
+                                    if (currdir.Contains(sepStr))
                                     {
-                                        t2 = t.Substring(0, t.IndexOf(t2));
+                                        sepStr = currdir.Substring(0, currdir.IndexOf(sepStr));
                                         fname_path = fname_path.Replace("/", "\\");
-                                        string addfilename = string.Format("{0}\\{1}", t2, fname_path);
+                                        string addfilename = string.Format("{0}\\{1}", sepStr, fname_path);
                                         addfilename = addfilename.Replace(@"\\", @"\");
                                         upIncludeFiles.Add(addfilename);
                                     }
@@ -417,7 +401,7 @@ namespace UPUnipenLib.FileFormat
                                 }
                                 else
                                 {
-                                    string addfilename = string.Format("{0}\\{1}", t, fname_path);
+                                    string addfilename = string.Format("{0}\\{1}", currdir, fname_path);
                                     addfilename = addfilename.Replace(@"\\", @"\");
                                     upIncludeFiles.Add(addfilename);
                                 }

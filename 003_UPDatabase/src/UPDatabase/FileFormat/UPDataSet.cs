@@ -135,8 +135,6 @@ namespace UPDatabase.FileFormat
         /// </summary>
         public bool FillDataSetFromFile(string fname)
         {
-            bool rest = false;
-
             try
             {
                 {
@@ -408,10 +406,10 @@ namespace UPDatabase.FileFormat
                         // When the current file lies under the data folder of the initial
                         // directory, includes are looked up in the sibling include folder there,
                         // whatever relative path the line gives.
-                        string search = $@"{initialDirectory}\{"data"}";
+                        string search = $@"{initialDirectory}\data";
                         if (currentopenfile.Contains(search))
                         {
-                            currdir = $@"{currentopenfile.Substring(0, currentopenfile.IndexOf(search))}\{initialDirectory}\{"include"}";
+                            currdir = $@"{currentopenfile.Substring(0, currentopenfile.IndexOf(search))}\{initialDirectory}\include";
                             str = str.Replace("/", "\\");
                             string tmpStr = $@"{currdir}\{str}";
                             tmpStr = tmpStr.Replace(@"\\", @"\");

@@ -328,8 +328,6 @@ namespace UPDatabase.Data
             // Restarted at each fill so the stopwatch only covers the current scan.
             stopwatch.Restart();
 
-            List<Task> tasks = new List<Task>(6);
-
             // A refill rebuilds the tree from nothing; GetSubDirs only scans the disk when
             // KidFolders is empty, so leftover children would stop new subfolders from being read.
             if (kidFolders != null && kidFolders.Count > 0)
@@ -350,13 +348,11 @@ namespace UPDatabase.Data
                     this.fullname = directory.FullName;
 
                     FileInfo[] fileinfos = directory.GetFiles();
-
-                    FileInfo[] fileinfos1 = directory.GetFiles();
                     // Each file is opened and parsed on a worker thread; only readable files are
                     // added, under a lock because List<T> is not thread safe, so their order in
                     // Files is not the directory order.
                     Parallel.ForEach(
-                        fileinfos1, ParallelOption,
+                        fileinfos, ParallelOption,
                         (f, loopstate) =>
                         {
                             // Stop() ends the loop for iterations not yet started, but this
@@ -498,7 +494,7 @@ namespace UPDatabase.Data
         /// </summary>
         private void GetImageDataInSubDirectories(UPFolder parent, string hierachy, List<ImageData> bmpList, Size bmpSize, int penWidth, bool isGrayScale, bool isLetterOrDigit)
         {
-            DirectoryInfo directory, subDirectory;
+            DirectoryInfo directory;
             UPFolder childNode;
             FileInfo fileinfo;
             UPFile tmpFile;
@@ -511,10 +507,8 @@ namespace UPDatabase.Data
                     directory = new DirectoryInfo(parent.FullName);
                     DirectoryInfo[] subDirectories = directory.GetDirectories();
 
-                    foreach (DirectoryInfo subDirHardDrive in subDirectories)
+                    foreach (DirectoryInfo subDirectory in subDirectories)
                     {
-                        subDirectory = subDirHardDrive;
-
                         if (this.IsDataStop)
                         {
                             break;
@@ -599,9 +593,8 @@ namespace UPDatabase.Data
                         //針對當前子目錄下的檔案做處理
                         directory = new DirectoryInfo(child.FullName);
                         DirectoryInfo[] subDirectories = directory.GetDirectories();
-                        foreach (DirectoryInfo subDirHardDrive in subDirectories)
+                        foreach (DirectoryInfo subDirectory in subDirectories)
                         {
-                            subDirectory = subDirHardDrive;
                             FileInfo[] fileinfos = subDirectory.GetFiles();
                             // The new node gets child as its parent, so its FullName is the folder
                             // it was read from.
@@ -688,9 +681,8 @@ namespace UPDatabase.Data
                     DirectoryInfo directory = new DirectoryInfo(parent.FullName);
                     DirectoryInfo[] subDirectories = directory.GetDirectories();
 
-                    foreach (DirectoryInfo subDirHardDrive in subDirectories)
+                    foreach (DirectoryInfo subDirectory in subDirectories)
                     {
-                        DirectoryInfo subDirectory = subDirHardDrive;
                         UPFolder newNode;
 
                         if (this.IsDataStop)
@@ -756,9 +748,8 @@ namespace UPDatabase.Data
                         DirectoryInfo directory = new DirectoryInfo(child.FullName);
                         DirectoryInfo[] subDirectories = directory.GetDirectories();
 
-                        foreach (DirectoryInfo subDirHardDrive in subDirectories)
+                        foreach (DirectoryInfo subDirectory in subDirectories)
                         {
-                            DirectoryInfo subDirectory = subDirHardDrive;
                             UPFolder newNode;
 
                             FileInfo[] fileinfos = subDirectory.GetFiles();

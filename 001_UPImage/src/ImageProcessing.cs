@@ -109,7 +109,6 @@ namespace UPImage
             // IsGrayscale checks for exactly this layout.
             for (int l = 0; l < 256; l++)
             {
-                Color color = Color.FromArgb(255, l, l, l);
                 colorPalette.Entries[l] = Color.FromArgb(255, l, l, l);
             }
             newBitmap.Palette = colorPalette;//assign the color palette to output bitmap
@@ -708,7 +707,7 @@ namespace UPImage
                 if (results.First() == 0)
                     bInPattern = true;
 
-                for (i0 = 1; i0 < (int)(results.Count()); i0++)
+                for (i0 = 1; i0 < results.Count(); i0++)
                 {
                     if (results[i0] != results[i0 - 1])
                     {

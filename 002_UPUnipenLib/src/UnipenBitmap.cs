@@ -233,8 +233,7 @@ namespace UPUnipenLib
                                 Point p2 = p0;
                                 int x = p2.X - unipien.Top.X + 10;
                                 int y = unipien.Bottom.Y - p2.Y + 10;
-                                Point p3 = new Point(x, y);
-                                
+
                                 g.FillPie(sb, x - this.penwidth / 2, y - this.penwidth / 2, this.penwidth, this.penwidth, 0, 360);
                             }
 
@@ -461,7 +460,7 @@ namespace UPUnipenLib
 
                 try
                 {
-                    Bitmap b = filter.Apply((Bitmap)original);
+                    Bitmap b = filter.Apply(original);
                     return b;
                 }
                 catch { return null; }

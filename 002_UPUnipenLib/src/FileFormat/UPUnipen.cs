@@ -101,8 +101,6 @@ namespace UPUnipenLib.FileFormat
 
             iStartBoxID = dbID;
             iUnipen = unpID;
-
-            segment = sm;
         }
 
         /// <summary>

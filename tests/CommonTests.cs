@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Xunit;
 using UPUnipenLib.Common;
 
-/// <summary>Jobs 8 and 9: the split-container control and the thread-safe random generator.</summary>
+/// <summary>The split-container control and the thread-safe random generator.</summary>
 public class CommonTests
 {
     class SplitControl : UP_Control

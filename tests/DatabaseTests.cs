@@ -5,7 +5,7 @@ using System.Linq;
 using Xunit;
 using UPDatabase.Data;
 
-/// <summary>Jobs 3 to 5: one file, a scanned folder tree, and the images of one level in a tree.</summary>
+/// <summary>One file, a scanned folder tree, and the images of one level in a tree.</summary>
 public class DatabaseTests
 {
     static readonly string[] Sample =

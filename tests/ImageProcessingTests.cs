@@ -5,7 +5,7 @@ using System.Linq;
 using Xunit;
 using UPImage;
 
-/// <summary>Jobs 6 and 7: image processing on 8bpp gray images, and pattern search.</summary>
+/// <summary>Image processing on 8bpp gray images, and pattern search.</summary>
 public class ImageProcessingTests
 {
     /// <summary>A white gray image with black (0) blocks given as x, y, width, height.</summary>

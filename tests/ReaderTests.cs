@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Xunit;
 using UPUnipenLib.FileFormat;
 
-/// <summary>Job 1: both readers turn a UNIPEN file and its includes into a data set.</summary>
+/// <summary>Both readers turn a UNIPEN file and its includes into a data set.</summary>
 public class ReaderTests
 {
     static dynamic NewDataSet(string reader)

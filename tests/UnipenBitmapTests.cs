@@ -6,7 +6,7 @@ using Xunit;
 using UPUnipenLib;
 using UPUnipenLib.FileFormat;
 
-/// <summary>Job 2: a sample drawn as a preview, as a scaled bitmap and as bytes.</summary>
+/// <summary>A sample drawn as a preview, as a scaled bitmap and as bytes.</summary>
 public class UnipenBitmapTests
 {
     static UPUnipen Sample(params string[] lines)
